@@ -1,0 +1,295 @@
+using System;
+using System.Drawing;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.IO;
+
+namespace AnalDiscriDataMCMCMono
+{
+	public partial class DrawGraph : System.Windows.Forms.Form
+	{
+		private System.Windows.Forms.Button buttonPSE;
+		/// <summary>
+		/// 必要なデザイナ変数です。
+		/// </summary>
+		private System.ComponentModel.Container components = null;
+		private System.Windows.Forms.Button buttonJND;
+		private System.Windows.Forms.Button buttonPF;
+		private System.Windows.Forms.Button buttonSave;
+		private System.Windows.Forms.Button buttonClose;
+		private System.Windows.Forms.PictureBox pictureBox1;
+		private System.Windows.Forms.Label label5;
+		private System.Windows.Forms.TextBox textBoxKWidth;
+		private System.Windows.Forms.SaveFileDialog saveFileDialog1;
+
+		public StreamWriter fout;
+
+		public int pw, ph;
+		private int x0;
+		private int y0;
+		private int xu;
+		private int yu;
+
+		public DrawGraph()
+		{
+			//
+			// Windows フォーム デザイナ サポートに必要です。
+			//
+			InitializeComponent();
+		}
+
+		/// <summary>
+		/// 使用されているリソースに後処理を実行します。
+		/// </summary>
+		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+		protected override void Dispose( [System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1 )]bool disposing )
+		{
+			if (disposing) {
+				try {
+					DisposeComponents();
+				} finally {
+					base.Dispose(true);
+				}
+			} else {
+				base.Dispose(false);
+			}
+		}
+		private void DisposeComponents()
+		{
+			if(components != null) 
+			{
+				components.Dispose();
+			}
+		}
+
+		#region Windows フォーム デザイナで生成されたコード
+		/// <summary>
+		/// デザイナ サポートに必要なメソッドです。このメソッドの内容を
+		/// コード エディタで変更しないでください。
+		/// </summary>
+		private void InitializeComponent()
+		{
+			this.buttonPSE = new System.Windows.Forms.Button();
+			this.buttonJND = new System.Windows.Forms.Button();
+			this.buttonPF = new System.Windows.Forms.Button();
+			this.buttonSave = new System.Windows.Forms.Button();
+			this.buttonClose = new System.Windows.Forms.Button();
+			this.pictureBox1 = new System.Windows.Forms.PictureBox();
+			this.label5 = new System.Windows.Forms.Label();
+			this.textBoxKWidth = new System.Windows.Forms.TextBox();
+			this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
+			((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+			this.SuspendLayout();
+			// 
+			// buttonPSE
+			// 
+			this.buttonPSE.Location = new System.Drawing.Point(0, 12);
+			this.buttonPSE.Name = "buttonPSE";
+			this.buttonPSE.Size = new System.Drawing.Size(75, 23);
+			this.buttonPSE.TabIndex = 8;
+			this.buttonPSE.Text = "PSE";
+			this.buttonPSE.UseVisualStyleBackColor = true;
+			this.buttonPSE.Click += new System.EventHandler(this.buttonPSE_Click);
+			// 
+			// buttonJND
+			// 
+			this.buttonJND.Location = new System.Drawing.Point(1, 56);
+			this.buttonJND.Name = "buttonJND";
+			this.buttonJND.Size = new System.Drawing.Size(75, 23);
+			this.buttonJND.TabIndex = 9;
+			this.buttonJND.Text = "JND";
+			this.buttonJND.UseVisualStyleBackColor = true;
+			this.buttonJND.Click += new System.EventHandler(this.buttonJND_Click);
+			// 
+			// buttonPF
+			// 
+			this.buttonPF.Location = new System.Drawing.Point(0, 167);
+			this.buttonPF.Name = "buttonPF";
+			this.buttonPF.Size = new System.Drawing.Size(75, 23);
+			this.buttonPF.TabIndex = 10;
+			this.buttonPF.Text = "PF";
+			this.buttonPF.UseVisualStyleBackColor = true;
+			this.buttonPF.Click += new System.EventHandler(this.buttonPF_Click);
+			// 
+			// buttonSave
+			// 
+			this.buttonSave.Location = new System.Drawing.Point(1, 248);
+			this.buttonSave.Name = "buttonSave";
+			this.buttonSave.Size = new System.Drawing.Size(75, 23);
+			this.buttonSave.TabIndex = 11;
+			this.buttonSave.Text = "Save";
+			this.buttonSave.UseVisualStyleBackColor = true;
+			this.buttonSave.Click += new System.EventHandler(this.buttonSave_Click);
+			// 
+			// buttonClose
+			// 
+			this.buttonClose.Location = new System.Drawing.Point(0, 320);
+			this.buttonClose.Name = "buttonClose";
+			this.buttonClose.Size = new System.Drawing.Size(75, 23);
+			this.buttonClose.TabIndex = 12;
+			this.buttonClose.Text = "Close";
+			this.buttonClose.UseVisualStyleBackColor = true;
+			this.buttonClose.Click += new System.EventHandler(this.buttonClose_Click);
+			// 
+			// pictureBox1
+			// 
+			this.pictureBox1.Location = new System.Drawing.Point(158, 65);
+			this.pictureBox1.Name = "pictureBox1";
+			this.pictureBox1.Size = new System.Drawing.Size(219, 299);
+			this.pictureBox1.TabIndex = 13;
+			this.pictureBox1.TabStop = false;
+			// 
+			// label5
+			// 
+			this.label5.AutoSize = true;
+			this.label5.Location = new System.Drawing.Point(2, 127);
+			this.label5.Name = "label5";
+			this.label5.Size = new System.Drawing.Size(58, 12);
+			this.label5.TabIndex = 14;
+			this.label5.Text = "k-width = ";
+			// 
+			// textBoxKWidth
+			// 
+			this.textBoxKWidth.Location = new System.Drawing.Point(4, 142);
+			this.textBoxKWidth.Name = "textBoxKWidth";
+			this.textBoxKWidth.Size = new System.Drawing.Size(71, 19);
+			this.textBoxKWidth.TabIndex = 15;
+			// 
+			// DrawGraph
+			// 
+			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+			this.ClientSize = new System.Drawing.Size(460, 465);
+			this.Controls.Add(this.textBoxKWidth);
+			this.Controls.Add(this.label5);
+			this.Controls.Add(this.pictureBox1);
+			this.Controls.Add(this.buttonClose);
+			this.Controls.Add(this.buttonSave);
+			this.Controls.Add(this.buttonPF);
+			this.Controls.Add(this.buttonJND);
+			this.Controls.Add(this.buttonPSE);
+			this.Name = "DrawGraph";
+			this.Text = "DrawGraph";
+			((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+			this.ResumeLayout(false);
+			this.PerformLayout();
+
+		}
+		#endregion
+
+		private void buttonClose_Click(object sender, System.EventArgs e)
+		{
+			this.Close();
+			Application.Exit();
+		}
+		private double myLog(double x) {
+			double y;
+			if (x<=0.0) y = -750; 
+			else y=Math.Log(x);
+			return y;
+		}
+	
+		private int xpos(double x) {
+			return (int)(this.xu*x+this.x0);
+		}
+		private int ypos(double y) {
+			return (int)(this.y0-this.yu*y);
+		}
+		// quick sorting of double array
+		public unsafe void qSort(double *d, int Lb, int Ub) {
+			int i, j;
+			double x,apu;
+
+			if (Lb >= Ub) return;
+
+			do {
+				x=d[(Lb+Ub)/2];
+				i=Lb; 
+				j=Ub;
+
+				do {
+					if (d[i]<x) 
+						do {
+							i = i+1;
+						} while (d[i]<x);
+
+					if (x < d[j])
+						do {
+							j = j-1;
+						} while (x < d[j]);
+
+					if(i>j) break;
+
+					apu=d[i];
+					d[i]=d[j];
+					d[j]=apu;
+					++i; --j;
+				} while (i<=j) ;
+				this.qSort(d,Lb,j);
+				Lb=i;
+			} while (i<Ub);
+
+		}
+
+		// calc 95%CI
+		public unsafe void calc_CI(double* d, int NSimu, double *CIL, double *Med, double *CIR) {
+			int i;
+			double min, t1;
+			int minI = 0, minIR = 0;
+			double max, t2;
+			int maxI = 0, maxIR = 0;
+			double sig = 0.05;
+
+			*Med = d[NSimu/2];
+			t1 = d[NSimu-1] - d[0];
+			min = t1;  t1 = (double)(NSimu);
+			int nl = (int)(t1*sig);
+			if( nl > 0 ) {
+				for ( i=0, t2 = t1*(1.0-sig); i<nl; ++i, ++t2) {
+					if ((d[(int)(t2)] - d[i]) < min) {
+						min = d[(int)(t2)] - d[i];
+						minIR = (int)t2;
+						minI = i;
+					}
+				}
+			}
+			max = d[NSimu-1] - d[0];
+			if( nl > 0 ) {
+				for ( i =(NSimu-1), t2 = t1*sig; nl > 0 ; --i, --t2, --nl) {
+					if( (d[i] - d[(int)(t2)]) < max ) {
+						max = (d[i]-d[(int)(t2)]);
+						maxIR = i;
+						maxI = ((int)t2);
+					}
+				}
+			}
+
+			*CIL = (d[minI]+d[maxI])*0.5;
+			*CIR = (d[minIR]+d[maxIR])*0.5;
+		}
+
+		private void buttonPSE_Click(object sender, System.EventArgs e) {
+			this.calcPSE();
+		}
+
+		private void buttonJND_Click(object sender, System.EventArgs e) {
+			this.calcJND();
+		}
+
+		private void buttonSave_Click(object sender, System.EventArgs e) {
+			this.saveFileDialog1.Filter = 
+				"Bitmap (*.bmp)|*.bmp";
+			//タイトルを設定
+			this.saveFileDialog1.Title = "画像保存用ファイルの名前";
+			//ダイアログを表示
+			if(this.saveFileDialog1.ShowDialog() != DialogResult.Cancel) {
+				this.pictureBox1.Image.Save(saveFileDialog1.FileName);
+				MessageBox.Show(saveFileDialog1.FileName + " was saved.");
+			}
+		}
+
+		private void buttonPF_Click(object sender, EventArgs e) {
+			this.calcPF();
+		}
+	}
+}
