@@ -19,6 +19,14 @@ namespace cmmn {
 		public int NSimu;
 		public int acpt_mu, acpt_sgm;
 
+		public unsafe void clear_me() {
+			Module1.delete((void*)this.rn);    this.rn = null;
+			Module1.delete((void*)this.st);    this.st = null;
+			Module1.delete((void*)this.resp);  this.resp = null;
+			Module1.delete((void*)this.mu);    this.mu = null;
+			Module1.delete((void*)this.sgm);   this.sgm = null;
+		}
+
 		private void ReleaseOnDispose() {
 			this.clear_me();
 		}
