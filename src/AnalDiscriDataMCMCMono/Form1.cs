@@ -107,8 +107,17 @@ namespace AnalDiscriDataMCMCMono
 		}
 		#endregion
 
+		/// <summary>
+		/// アプリケーションのメイン エントリ ポイントです。
+		/// </summary>
+		[STAThread]
+		static void Main() 
+		{
+			Application.Run(new Form1());
+		}
+
 		private string SeekStr( string str, int pos) {
-			char[] delimiters = { ' ', '\t', ',', '\u8140', '/'};
+			char[] delimiters = { ' ', '\t', ',', '\u3000', '/'};
 			int i;
 			string[] training_data = null;
 			string my_str = "";
