@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.IO;
+using cmmn;
 
 namespace AnalDiscriDataMCMCMono
 {
@@ -29,6 +30,10 @@ namespace AnalDiscriDataMCMCMono
 		private int y0;
 		private int xu;
 		private int yu;
+
+		private MCMC mc;
+		private int NSimu = 100000;
+		private double medPSE, medJND;
 
 		public DrawGraph()
 		{
@@ -266,6 +271,129 @@ namespace AnalDiscriDataMCMCMono
 
 			*CIL = (d[minI]+d[maxI])*0.5;
 			*CIR = (d[minIR]+d[maxIR])*0.5;
+		}
+
+		// MCMC で心理測定関数 (累積正規分布) を当てはめ、結果を fout に書く
+		public unsafe void Calc(StreamWriter vfout) {
+			this.fout = vfout;
+			int n = MyClass.kukan;
+			double sum = 0.0, sum2 = 0.0;
+			for ( int i = 0; i < n; ++i ) {
+				sum = sum + MyClass.xLabel[i];
+				sum2 = sum2 + MyClass.xLabel[i]*MyClass.xLabel[i];
+			}
+			double start_mu = sum / n;
+			double start_sgm = Math.Sqrt(sum2 / n - start_mu*start_mu);
+
+			this.mc = new MCMC();
+			this.mc.myMsg = "MCMC ";
+			this.mc.Init(12345, 6789, n, MyClass.xLabel, MyClass.count, this.NSimu,
+				start_mu, start_sgm, start_sgm*0.3, start_sgm*0.3);
+			this.mc.do_mcmc();
+
+			double CIL, Med, CIR;
+			this.fout.WriteLine();
+			this.fout.WriteLine("MCMC...");
+			this.fout.WriteLine("NSimu = "+this.NSimu+", start_mu = "+start_mu+", start_sgm = "+start_sgm
+				+", sgm_mu = "+this.mc.sgm_mu+", sgm_sgm = "+this.mc.sgm_sgm);
+			this.fout.WriteLine("Acceptance rate of mu = "+(double)this.mc.acpt_mu/this.NSimu);
+			this.fout.WriteLine("Acceptance rate of sgm = "+(double)this.mc.acpt_sgm/this.NSimu);
+			this.fout.WriteLine("        median  95% CI");
+
+			this.qSort(this.mc.mu, 0, this.NSimu);
+			this.calc_CI(this.mc.mu, this.NSimu+1, &CIL, &Med, &CIR);
+			this.medPSE = Med;
+			this.fout.WriteLine("PSE".PadRight(7)+Med.ToString().PadLeft(7)+"  "+CIL+"  "+CIR);
+			// k-width の初期値: Silverman の目安 (SD は 95% 区間の幅 / 3.92)
+			this.textBoxKWidth.Text = (1.06*(CIR-CIL)/3.92*Math.Pow(this.NSimu+1, -0.2)).ToString("G3");
+
+			this.qSort(this.mc.sgm, 0, this.NSimu);
+			this.calc_CI(this.mc.sgm, this.NSimu+1, &CIL, &Med, &CIR);
+			this.medJND = Med;
+			this.fout.WriteLine("JND".PadRight(7)+Med.ToString().PadLeft(7)+"  "+CIL+"  "+CIR);
+			this.fout.Flush();
+
+			this.calcPF();
+		}
+
+		// 新しい画像に軸と範囲の両端を書く (座標は 0..1)
+		private Graphics newGraph(double LB, double UB, double top) {
+			this.pw = this.pictureBox1.Width;
+			this.ph = this.pictureBox1.Height;
+			this.x0 = 10;  this.xu = this.pw - 20;
+			this.y0 = this.ph - 20;  this.yu = this.ph - 40;
+			Bitmap bmp = new Bitmap(this.pw, this.ph);
+			this.pictureBox1.Image = bmp;
+			Graphics g = Graphics.FromImage(bmp);
+			g.Clear(Color.White);
+			g.DrawLine(Pens.Black, xpos(0), ypos(0), xpos(1), ypos(0));
+			g.DrawLine(Pens.Black, xpos(0), ypos(0), xpos(0), ypos(1));
+			g.DrawString(LB.ToString("G4"), this.Font, Brushes.Black, xpos(0), ypos(0));
+			string s = UB.ToString("G4");
+			g.DrawString(s, this.Font, Brushes.Black, xpos(1) - g.MeasureString(s, this.Font).Width, ypos(0));
+			g.DrawString(top.ToString("G3"), this.Font, Brushes.Black, xpos(0), ypos(1) - 15);
+			return g;
+		}
+
+		// 並べ替えた標本 d の事後分布をカーネル密度で描く
+		private unsafe void calcDistri(double* d, string name) {
+			double kwidth = double.Parse(this.textBoxKWidth.Text);
+			int NPoints = Math.Max(this.pictureBox1.Width, 10);
+			double LB = d[0], UB = d[this.NSimu];
+			double* est_v = (double*)Module1.@new((uint)((NPoints+1)*sizeof(double)));
+			EstDistri ed = new EstDistri(d, this.NSimu+1, est_v, NPoints, kwidth, LB, UB);
+			ed.myMsg = name;
+			ed.do_calc();
+
+			int maxI = 0;
+			for ( int i = 0; i <= NPoints; ++i ) if (est_v[i] > est_v[maxI]) maxI = i;
+			this.fout.WriteLine(name+"  k-width = "+kwidth+"  peak at "+((UB-LB)*maxI/NPoints+LB));
+			this.fout.Flush();
+
+			Graphics g = this.newGraph(LB, UB, est_v[maxI]);
+			Point[] pt = new Point[NPoints+1];
+			for ( int i = 0; i <= NPoints; ++i ) {
+				pt[i] = new Point(xpos((double)i/NPoints), ypos(est_v[i]/est_v[maxI]));
+			}
+			g.DrawLines(Pens.Blue, pt);
+			g.Dispose();
+			Module1.delete(est_v);
+		}
+
+		private unsafe void calcPSE() {
+			this.calcDistri(this.mc.mu, "PSE");
+		}
+
+		private unsafe void calcJND() {
+			this.calcDistri(this.mc.sgm, "JND");
+		}
+
+		// データ (反応 1 の割合) と当てはめた心理測定関数を描く
+		private unsafe void calcPF() {
+			int n = MyClass.kukan;
+			double LB = MyClass.xLabel[0], UB = MyClass.xLabel[0];
+			for ( int i = 0; i < n; ++i ) {
+				LB = Math.Min(LB, MyClass.xLabel[i]);
+				UB = Math.Max(UB, MyClass.xLabel[i]);
+			}
+			Graphics g = this.newGraph(LB, UB, 1.0);
+			for ( int i = 0; i < n; ++i ) {
+				int k = 0, m = 0;
+				for ( int j = 0; j < n; ++j ) {
+					if (MyClass.xLabel[j] != MyClass.xLabel[i]) continue;
+					if (j < i) { m = 0; break; }    // 同じ刺激値はもう描いた
+					m = m + 1;
+					if (MyClass.count[j] == 1) k = k + 1;
+				}
+				if (m > 0) g.FillEllipse(Brushes.Red, xpos((MyClass.xLabel[i]-LB)/(UB-LB))-3, ypos((double)k/m)-3, 6, 6);
+			}
+			Point[] pt = new Point[this.xu+1];
+			for ( int i = 0; i <= this.xu; ++i ) {
+				double x = (UB-LB)*i/this.xu + LB;
+				pt[i] = new Point(xpos((double)i/this.xu), ypos(Module1.ef((x-this.medPSE)/this.medJND)));
+			}
+			g.DrawLines(Pens.Blue, pt);
+			g.Dispose();
 		}
 
 		private void buttonPSE_Click(object sender, System.EventArgs e) {
