@@ -291,7 +291,7 @@ namespace AnalDiscriDataMCMCMono
 				start_mu, start_sgm, start_sgm*0.3, start_sgm*0.3);
 			this.mc.do_mcmc();
 
-			double CIL, Med, CIR;
+			double CIL, CIR;
 			this.fout.WriteLine();
 			this.fout.WriteLine("MCMC...");
 			this.fout.WriteLine("NSimu = "+this.NSimu+", start_mu = "+start_mu+", start_sgm = "+start_sgm
@@ -300,20 +300,23 @@ namespace AnalDiscriDataMCMCMono
 			this.fout.WriteLine("Acceptance rate of sgm = "+(double)this.mc.acpt_sgm/this.NSimu);
 			this.fout.WriteLine("        median  95% CI");
 
-			this.qSort(this.mc.mu, 0, this.NSimu);
-			this.calc_CI(this.mc.mu, this.NSimu+1, &CIL, &Med, &CIR);
-			this.medPSE = Med;
-			this.fout.WriteLine("PSE".PadRight(7)+Med.ToString().PadLeft(7)+"  "+CIL+"  "+CIR);
+			this.medPSE = this.writeCI("PSE", this.mc.mu, &CIL, &CIR);
 			// k-width の初期値: Silverman の目安 (SD は 95% 区間の幅 / 3.92)
 			this.textBoxKWidth.Text = (1.06*(CIR-CIL)/3.92*Math.Pow(this.NSimu+1, -0.2)).ToString("G3");
 
-			this.qSort(this.mc.sgm, 0, this.NSimu);
-			this.calc_CI(this.mc.sgm, this.NSimu+1, &CIL, &Med, &CIR);
-			this.medJND = Med;
-			this.fout.WriteLine("JND".PadRight(7)+Med.ToString().PadLeft(7)+"  "+CIL+"  "+CIR);
+			this.medJND = this.writeCI("JND", this.mc.sgm, &CIL, &CIR);
 			this.fout.Flush();
 
 			this.calcPF();
+		}
+
+		// 標本 d を並べ替え、中央値と 95% 区間を fout に書いて中央値を返す
+		private unsafe double writeCI(string name, double* d, double* CIL, double* CIR) {
+			double Med;
+			this.qSort(d, 0, this.NSimu);
+			this.calc_CI(d, this.NSimu+1, CIL, &Med, CIR);
+			this.fout.WriteLine(name.PadRight(7)+Med.ToString().PadLeft(7)+"  "+*CIL+"  "+*CIR);
+			return Med;
 		}
 
 		// 新しい画像に軸と範囲の両端を書く (座標は 0..1)
