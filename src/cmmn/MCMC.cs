@@ -93,7 +93,6 @@ namespace cmmn {
 			double lkl_prpsd,h;
 			double llk0;
 			double h1,h2;
-			int i;
 
 			DispMessage frm = new DispMessage();
 			frm.Show();
@@ -103,37 +102,36 @@ namespace cmmn {
 
 			acpt_sgm = acpt_mu = 0;
 			for ( int t = 0 ; t < this.NSimu ; ++t ) {
-				if (t - t/10000*10000 == 0 ) {
+				if (t % 10000 == 0 ) {
 					
 					frm.ShowMessage(myMsg+t.ToString()+"/"+NSimu.ToString());
 				}
 
-				i = t *sizeof(double);
-				lkl_prpsd   = Module1.ff(rn,this.mu[i/sizeof(double)], this.sgm_mu);
-				llk0 = LogL(lkl_prpsd, sgm[i/sizeof(double)]);
-				h1 = llk0 - LogL(mu[i/sizeof(double)], sgm[i/sizeof(double)]);
+				lkl_prpsd   = Module1.ff(rn,this.mu[t], this.sgm_mu);
+				llk0 = LogL(lkl_prpsd, sgm[t]);
+				h1 = llk0 - LogL(mu[t], sgm[t]);
 				if (h1>1) h=10; else h = Math.Exp(h1);
             
 				if( Module1.fd(rn) < h ) {
-					mu[(i+sizeof(double))/sizeof(double)] = lkl_prpsd ;  /* new */ 
+					mu[t+1] = lkl_prpsd ;  /* new */ 
 					acpt_mu = acpt_mu + 1;
 				} else {
-					mu[(i+sizeof(double))/sizeof(double)] = mu[i/sizeof(double)]; /* current */
+					mu[t+1] = mu[t]; /* current */
 				}
 
-				lkl_prpsd  = Module1.ff(rn,this.sgm[i/sizeof(double)], this.sgm_sgm );
+				lkl_prpsd  = Module1.ff(rn,this.sgm[t], this.sgm_sgm );
 				if (lkl_prpsd> 0) {
-					llk0  = LogL(this.mu[(i+sizeof(double))/sizeof(double)], lkl_prpsd );
-					h2 = llk0  - LogL(mu[(i+sizeof(double))/sizeof(double)], sgm[i/sizeof(double)]);
+					llk0  = LogL(this.mu[t+1], lkl_prpsd );
+					h2 = llk0  - LogL(mu[t+1], sgm[t]);
 					if (h2>1) h=10; else h=Math.Exp(h2);
 				} else
 					h = -1;
 
 				if(Module1.fd(rn) < h) {
-					sgm[(i+sizeof(double))/sizeof(double)] = lkl_prpsd ;  /* new */ 
+					sgm[t+1] = lkl_prpsd ;  /* new */ 
 					acpt_sgm = acpt_sgm + 1;
 				} else {
-					this.sgm[(i+sizeof(double))/sizeof(double)] = this.sgm[i/sizeof(double)]; /* current */
+					this.sgm[t+1] = this.sgm[t]; /* current */
 				}
 			}
 			frm.Close();
