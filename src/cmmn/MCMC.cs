@@ -20,11 +20,11 @@ namespace cmmn {
 		public int acpt_mu, acpt_sgm;
 
 		public unsafe void clear_me() {
-			Module1.delete((void*)this.rn);    this.rn = null;
-			Module1.delete((void*)this.st);    this.st = null;
-			Module1.delete((void*)this.resp);  this.resp = null;
-			Module1.delete((void*)this.mu);    this.mu = null;
-			Module1.delete((void*)this.sgm);   this.sgm = null;
+			Module1.delete(this.rn);    this.rn = null;
+			Module1.delete(this.st);    this.st = null;
+			Module1.delete(this.resp);  this.resp = null;
+			Module1.delete(this.mu);    this.mu = null;
+			Module1.delete(this.sgm);   this.sgm = null;
 		}
 
 		private void ReleaseOnDispose() {
@@ -36,13 +36,7 @@ namespace cmmn {
 			this.n = vn;
 			this.id = ic;
 			myrn* p = (myrn*)Module1.@new((uint)sizeof(myrn));
-			bool made = false;
-			try {
-				rn = (p != null) ? Module1.ez(p,(uint)ic,(uint)ib) : null;
-				made = true;
-			} finally {
-				if (!made) Module1.delete((void*)p);
-			}
+			rn = Module1.ez(p,(uint)ic,(uint)ib);
 
 			this.st = (double *)Module1.@new((uint)(n*sizeof(double)));
 			for (int i = 0; i < n; ++i) {
@@ -147,11 +141,7 @@ namespace cmmn {
 		}
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]  /* dispose */ 
 		protected virtual void Dispose( [System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1 )]bool disposing ) {
-			if (disposing) 
-				clear_me(); 
-			else { 
-				clear_me(); 
-			} 
+			clear_me();
 		}
 
 	} /* class */
