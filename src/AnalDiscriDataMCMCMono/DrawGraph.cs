@@ -246,8 +246,8 @@ namespace AnalDiscriDataMCMCMono
 			double sig = 0.05;
 
 			*Med = d[NSimu/2];
-			t1 = d[NSimu-1] - d[0];
-			min = t1;  t1 = (double)(NSimu);
+			min = d[NSimu-1] - d[0];
+			t1 = NSimu;
 			int nl = (int)(t1*sig);
 			if( nl > 0 ) {
 				for ( i=0, t2 = t1*(1.0-sig); i<nl; ++i, ++t2) {

@@ -207,10 +207,9 @@ namespace AnalDiscriDataMCMCMono
 					}
 
 					//グラフ表示用のフォームをにゅっぽんと出す
-					DrawGraph tmp = new DrawGraph();
-					this.cf = tmp;
+					this.cf = new DrawGraph();
 
-					tmp.Show();                 //notmodaless
+					this.cf.Show();                 //notmodaless
 					this.cf.Calc(this.fout);
 				}
 			}

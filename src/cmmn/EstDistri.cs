@@ -48,11 +48,10 @@ namespace cmmn {
 			DispMessage frm = new DispMessage();
 			frm.Show();
 			for ( int i = 0; i <= this.NPoints; ++i ) {
-				if ( i % (int)((double)(this.NPoints) * 0.1) == 0 ) {
+				if ( i % (int)(this.NPoints * 0.1) == 0 ) {
 					frm.ShowMessage(this.myMsg +" "+i.ToString()+"/"+this.NPoints);
 				}
-				double apu = LB;
-				est_v[i] = this.est_distri((UB - apu) * i / this.NPoints + apu);
+				est_v[i] = this.est_distri((UB - LB) * i / this.NPoints + LB);
 			}
 			frm.Close();
 		}
