@@ -213,15 +213,9 @@ namespace AnalDiscriDataMCMCMono
 				j=Ub;
 
 				do {
-					if (d[i]<x) 
-						do {
-							i = i+1;
-						} while (d[i]<x);
+					while (d[i]<x) i = i+1;
 
-					if (x < d[j])
-						do {
-							j = j-1;
-						} while (x < d[j]);
+					while (x < d[j]) j = j-1;
 
 					if(i>j) break;
 
