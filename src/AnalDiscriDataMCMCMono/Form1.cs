@@ -119,17 +119,17 @@ namespace AnalDiscriDataMCMCMono
 		private string SeekStr( string str, int pos) {
 			char[] delimiters = { ' ', '\t', ',', '\u3000', '/'};
 			int i;
-			string[] training_data = null;
+			string[] fields;
 			string my_str = "";
 
-			training_data = str.Split(delimiters);
-			int ii = training_data.Length;
+			fields = str.Split(delimiters);
+			int ii = fields.Length;
 			int found = -1;
 			for ( i = 0; i < ii ; ) {
-				if (training_data[i].Length > 0) found = found + 1;
+				if (fields[i].Length > 0) found = found + 1;
 				i = i + 1;
 				if( found == pos ) {
-					my_str = training_data[i-1]; break;
+					my_str = fields[i-1]; break;
 				}
 			}
 			return my_str;

@@ -84,7 +84,7 @@ namespace cmmn {
 		}
 
 		public unsafe void do_mcmc() {
-			double lkl_prpsd,h;
+			double proposed,h;
 			double llk0;
 			double h1,h2;
 
@@ -101,28 +101,28 @@ namespace cmmn {
 					frm.ShowMessage(myMsg+t.ToString()+"/"+NSimu.ToString());
 				}
 
-				lkl_prpsd   = Module1.ff(rn,this.mu[t], this.sgm_mu);
-				llk0 = LogL(lkl_prpsd, sgm[t]);
+				proposed   = Module1.ff(rn,this.mu[t], this.sgm_mu);
+				llk0 = LogL(proposed, sgm[t]);
 				h1 = llk0 - LogL(mu[t], sgm[t]);
 				if (h1>1) h=10; else h = Math.Exp(h1);
             
 				if( Module1.fd(rn) < h ) {
-					mu[t+1] = lkl_prpsd ;  /* new */ 
+					mu[t+1] = proposed ;  /* new */ 
 					acpt_mu = acpt_mu + 1;
 				} else {
 					mu[t+1] = mu[t]; /* current */
 				}
 
-				lkl_prpsd  = Module1.ff(rn,this.sgm[t], this.sgm_sgm );
-				if (lkl_prpsd> 0) {
-					llk0  = LogL(this.mu[t+1], lkl_prpsd );
+				proposed  = Module1.ff(rn,this.sgm[t], this.sgm_sgm );
+				if (proposed> 0) {
+					llk0  = LogL(this.mu[t+1], proposed );
 					h2 = llk0  - LogL(mu[t+1], sgm[t]);
 					if (h2>1) h=10; else h=Math.Exp(h2);
 				} else
 					h = -1;
 
 				if(Module1.fd(rn) < h) {
-					sgm[t+1] = lkl_prpsd ;  /* new */ 
+					sgm[t+1] = proposed ;  /* new */ 
 					acpt_sgm = acpt_sgm + 1;
 				} else {
 					this.sgm[t+1] = this.sgm[t]; /* current */
