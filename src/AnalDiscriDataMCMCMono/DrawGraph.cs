@@ -46,8 +46,7 @@ namespace AnalDiscriDataMCMCMono
 		/// <summary>
 		/// 使用されているリソースに後処理を実行します。
 		/// </summary>
-		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose( [System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1 )]bool disposing )
+		protected override void Dispose( bool disposing )
 		{
 			if (disposing) {
 				try {

@@ -36,8 +36,7 @@ namespace AnalDiscriDataMCMCMono
 			//
 			InitializeComponent();
 		}
-		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose( [System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1 )]bool disposing ) {
+		protected override void Dispose( bool disposing ) {
 			if (disposing) {
 				try {
 					DisposeComponents();

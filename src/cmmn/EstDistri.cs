@@ -57,8 +57,7 @@ namespace cmmn {
 		}
 
 		public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
-		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]  /* dispose */ 
-		protected virtual void Dispose( [System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1 )]bool disposing ) {
+		protected virtual void Dispose( bool disposing ) {
 		} /* dispose */ 
 	} /* class */
 } /*namespace cmmn */

@@ -139,8 +139,7 @@ namespace cmmn {
 			Dispose(true); 
 			GC.SuppressFinalize(this); 
 		}
-		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]  /* dispose */ 
-		protected virtual void Dispose( [System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1 )]bool disposing ) {
+		protected virtual void Dispose( bool disposing ) {
 			clear_me();
 		}
 
